@@ -41,11 +41,11 @@ public class pcap
 	public static extern void pcap_freealldevs(IntPtr pcap_if);
 
 	[DllImport("wpcap.dll", CharSet = CharSet.Ansi)]
-	public static extern int pcap_compile(IntPtr pcap_t, ref IntPtr bpfProgram,
+	public static extern int pcap_compile(IntPtr pcap_t, ref bpf_program bpfProgram,
 			[MarshalAs(UnmanagedType.LPStr)] string filter, int optimize, int netmask);
 
 	[DllImport("wpcap.dll", CharSet = CharSet.Ansi)]
-	public static extern int pcap_setfilter(IntPtr pcap_t, ref IntPtr bpfProgram);
+	public static extern int pcap_setfilter(IntPtr pcap_t, ref bpf_program bpfProgram);
 
 	[DllImport("wpcap.dll", CharSet = CharSet.Ansi)]
 	public static extern int pcap_sendpacket(IntPtr pcap_t, byte[] buff, int buffLen);
@@ -57,7 +57,7 @@ public class pcap
 	public static extern IntPtr pcap_geterr(IntPtr pcap_t);
 
 	[DllImport("wpcap.dll", CharSet = CharSet.Ansi)]
-	public static extern void pcap_freecode(IntPtr bpf_program);
+	public static extern void pcap_freecode(ref bpf_program bpf_program);
 
 	[DllImport("wpcap.dll", CharSet = CharSet.Ansi)]
 	public static extern int pcap_major_version(IntPtr pcap_t);

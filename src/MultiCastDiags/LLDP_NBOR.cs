@@ -1,7 +1,7 @@
 namespace MultiCastDiags
 {
 using System.Windows.Forms;
-using TLV;
+using static TLV;
 
 	public class LLDP_NBOR
 	{

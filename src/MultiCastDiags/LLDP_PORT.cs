@@ -2,7 +2,7 @@ namespace MultiCastDiags
 {
 using System.Linq;
 using System.Windows.Forms;
-using TLV;
+using static TLV;
 
 	public class LLDP_PORT
 	{
@@ -128,7 +128,7 @@ using TLV;
 		public int lldpduLengthErrors { get; set; } // keep
 		public bool lldpInventory { get; set; } // keep
 
-		public bool setString(string stringToSet, string newString)
+		public bool setString(ref string stringToSet, string newString)
 		{
 			if (newString.Length == 0)
 			{

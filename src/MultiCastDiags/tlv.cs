@@ -13,9 +13,9 @@ namespace MultiCastDiags
             return ((byte)((x >> 1) & 0x7F));
         }
 
-        public byte TLV_LEN_DECODE(byte x, byte y)
+        public short TLV_LEN_DECODE(byte x, byte y)
         {// bit 0 of upper + all 8 bits of low
-            return ((byte)(((x & 0x01) << 1) | y));
+            return ((short)(((x & 0x01) << 8) | y));
         }
 
         public byte TLV_TYPE_ENCODE(byte x)
@@ -483,8 +483,8 @@ namespace MultiCastDiags
             {
                 Output.Append(" OID: ");
                 StringBuilder OIDstring = new StringBuilder();
-                int oidEnd = Math.Min(addrLen + 8 + OIDLen, tlv.tlvStore.Length);
-                for (int i = addrLen + 8; i < oidEnd; i++)
+                int oidEnd = Math.Min(addrLen + 7 + OIDLen, tlv.tlvStore.Length);
+                for (int i = addrLen + 7; i < oidEnd; i++)
                 {
                     OIDstring.Append(tlv.tlvStore[i].ToString("X2"));
                 }
@@ -1013,7 +1013,7 @@ namespace MultiCastDiags
 
             if (str.Length > 2)
             {
-                str.Remove(str.Length - 2, 2);
+                str.Remove(str.Length - Environment.NewLine.Length, Environment.NewLine.Length);
             }
 
             return str.ToString();

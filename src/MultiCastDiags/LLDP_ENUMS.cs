@@ -1,0 +1,12 @@
+namespace MultiCastDiags
+{
+	public enum TxStatesEnum
+	{
+		TxIdle
+	}
+
+	public enum AdminStatusEnum
+	{
+		TxAndRx
+	}
+}

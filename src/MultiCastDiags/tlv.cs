@@ -573,12 +573,12 @@ namespace MultiCastDiags
                 case 2: // Port Protocol VLAN
                     byte flags = data[1];
                     str.Append("Port & Protocol VLAN ID ");
-                    if ((flags & 0x01) == 1)
+                    if ((flags & 0x02) == 2)
                         str.Append("Supported");
                     else
                         str.Append("Not supported");
 
-                    if ((flags & 0x02) == 2)
+                    if ((flags & 0x04) == 4)
                         str.Append(", Enabled");
                     else
                         str.Append(", Not enabled");

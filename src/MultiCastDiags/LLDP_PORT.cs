@@ -83,50 +83,50 @@ using static TLV;
 
 		// public properties
 		public int sockFd { get; set; }
-		public char[] eth;  // keep
-		public char[] tlvFile; // keep
+		public char[] eth;
+		public char[] tlvFile;
 		public int ifIndex { get; set; }
 		public byte[] MACaddr { get; set; }
-		public TxStatesEnum txState { get; set; }  // keep
-		public byte[] txBuf;  // keep
-		public byte[] rxBuf; // keep
-		public int rxLen { get; set; } // keep 
-		public int power { get; set; }  // keep
-		public ushort rxInfoTTL { get; set; }  // keep
-		public ushort tooManyNeighborsTmr { get; set; }  // keep
-		public ushort txTTR { get; set; } // keep
-		public ushort txShutdownWhile { get; set; }  // keep
-		public ushort txDelayWhile { get; set; }  // keep
-		public bool portEnabled { get; set; }  // keep
-		public AdminStatusEnum adminStatus { get; set; }  // keep
-		public bool badFrame { get; set; }  // keep
-		public bool localChange { get; set; }  // keep
+		public TxStatesEnum txState { get; set; }
+		public byte[] txBuf;
+		public byte[] rxBuf;
+		public int rxLen { get; set; }
+		public int power { get; set; }
+		public ushort rxInfoTTL { get; set; }
+		public ushort tooManyNeighborsTmr { get; set; }
+		public ushort txTTR { get; set; }
+		public ushort txShutdownWhile { get; set; }
+		public ushort txDelayWhile { get; set; }
+		public bool portEnabled { get; set; }
+		public AdminStatusEnum adminStatus { get; set; }
+		public bool badFrame { get; set; }
+		public bool localChange { get; set; }
 		public bool medFastStart { get; set; }
 
-		public int msgFastTx { get; set; }  // keep
-		public int msgTxHold { get; set; }  // keep
-		public int msgTxInterval { get; set; }  // keep
-		public bool newNeighbor { get; set; } // keep
-		public bool rcvFrame { get; set; }  // keep
-		public int reinitDelay { get; set; } // keep
-		public bool tooManyNeighbors { get; set; } // keep
-		public int txCredit { get; set; }  // keep
-		public int txCreditMax { get; set; }  // keep
-		public int txFast { get; set; }  // keep
-		public int txFastInit { get; set; } // keep
-		public bool txNow { get; set; } // keep
-		public bool txTick { get; set; }  // keep
-		public int txTTL { get; set; } // keep
-		public int lclTick { get; set; } // keep
-		public int statsAgeoutsTotal { get; set; } // keep
-		public int statsFramesDiscardedTotal { get; set; } // keep
-		public int statsFramesInErrorsTotal { get; set; } // keep
-		public int statsFramesInTotal { get; set; } // keep
-		public int statsFramesOutTotal { get; set; } // keep
-		public int statsTLVsDiscardedTotal { get; set; } // keep
-		public int statsTLVsUnrecognizedTotal { get; set; }  // keep
-		public int lldpduLengthErrors { get; set; } // keep
-		public bool lldpInventory { get; set; } // keep
+		public int msgFastTx { get; set; }
+		public int msgTxHold { get; set; }
+		public int msgTxInterval { get; set; }
+		public bool newNeighbor { get; set; }
+		public bool rcvFrame { get; set; }
+		public int reinitDelay { get; set; }
+		public bool tooManyNeighbors { get; set; }
+		public int txCredit { get; set; }
+		public int txCreditMax { get; set; }
+		public int txFast { get; set; }
+		public int txFastInit { get; set; }
+		public bool txNow { get; set; }
+		public bool txTick { get; set; }
+		public int txTTL { get; set; }
+		public int lclTick { get; set; }
+		public int statsAgeoutsTotal { get; set; }
+		public int statsFramesDiscardedTotal { get; set; }
+		public int statsFramesInErrorsTotal { get; set; }
+		public int statsFramesInTotal { get; set; }
+		public int statsFramesOutTotal { get; set; }
+		public int statsTLVsDiscardedTotal { get; set; }
+		public int statsTLVsUnrecognizedTotal { get; set; }
+		public int lldpduLengthErrors { get; set; }
+		public bool lldpInventory { get; set; }
 
 		public bool setString(ref string stringToSet, string newString)
 		{

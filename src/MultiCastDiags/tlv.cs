@@ -58,24 +58,24 @@ namespace MultiCastDiags
         {
             printDetails = false;
 
-            TLVbuildDictionary(sysCap, 1, "Other", "Y", string.Empty);
-            TLVbuildDictionary(sysCap, 2, "Repeater", "Y", string.Empty);
-            TLVbuildDictionary(sysCap, 4, "Bridge", "Y", string.Empty);
-            TLVbuildDictionary(sysCap, 8, "AccessPt", "Y", string.Empty);
-            TLVbuildDictionary(sysCap, 16, "Router", "Y", string.Empty);
-            TLVbuildDictionary(sysCap, 32, "Telephone", "Y", string.Empty);
-            TLVbuildDictionary(sysCap, 64, "DOCSIS", "Y", String.Empty);
-            TLVbuildDictionary(sysCap, 128, "Station", "Y", string.Empty);
-            TLVbuildDictionary(sysCap, 256, "C-Vlan", "Y", string.Empty);
-            TLVbuildDictionary(sysCap, 512, "S-Vlan", "Y", string.Empty);
-            TLVbuildDictionary(sysCap, 1024, "TwoPortRelay", "Y", string.Empty);
+            TLVbuildDictionary(sysCap, (ushort)CAPABILITY_BITMAP_E.CBIT_Other, "Other", "Y", string.Empty);
+            TLVbuildDictionary(sysCap, (ushort)CAPABILITY_BITMAP_E.CBIT_Repeater, "Repeater", "Y", string.Empty);
+            TLVbuildDictionary(sysCap, (ushort)CAPABILITY_BITMAP_E.CBIT_MACBridge, "Bridge", "Y", string.Empty);
+            TLVbuildDictionary(sysCap, (ushort)CAPABILITY_BITMAP_E.CBIT_WLANAccPt, "AccessPt", "Y", string.Empty);
+            TLVbuildDictionary(sysCap, (ushort)CAPABILITY_BITMAP_E.CBIT_Router, "Router", "Y", string.Empty);
+            TLVbuildDictionary(sysCap, (ushort)CAPABILITY_BITMAP_E.CBIT_Telephone, "Telephone", "Y", string.Empty);
+            TLVbuildDictionary(sysCap, (ushort)CAPABILITY_BITMAP_E.CBIT_DOCSIS, "DOCSIS", "Y", String.Empty);
+            TLVbuildDictionary(sysCap, (ushort)CAPABILITY_BITMAP_E.CBIT_Station, "Station", "Y", string.Empty);
+            TLVbuildDictionary(sysCap, (ushort)CAPABILITY_BITMAP_E.CBIT_CVlan, "C-Vlan", "Y", string.Empty);
+            TLVbuildDictionary(sysCap, (ushort)CAPABILITY_BITMAP_E.CBIT_SVlan, "S-Vlan", "Y", string.Empty);
+            TLVbuildDictionary(sysCap, (ushort)CAPABILITY_BITMAP_E.CBIT_TPMRelay, "TwoPortRelay", "Y", string.Empty);
 
-            TLVbuildDictionary(lldpMedCap, 1, "lldpMed", "Supported", "NotSupported");
-            TLVbuildDictionary(lldpMedCap, 2, "networkPol", "Supported", "NotSupported");
-            TLVbuildDictionary(lldpMedCap, 4, "locationId", "Supported", "NotSupported");
-            TLVbuildDictionary(lldpMedCap, 8, "pwrPSE", "Supported", "NotSupported");
-            TLVbuildDictionary(lldpMedCap, 16, "pwrPD", "Supported", "NotSupported");
-            TLVbuildDictionary(lldpMedCap, 32, "inventory", "Supported", "NotSupported");
+            TLVbuildDictionary(lldpMedCap, CAP_LLDP_MED, "lldpMed", "Supported", "NotSupported");
+            TLVbuildDictionary(lldpMedCap, CAP_NET_POL, "networkPol", "Supported", "NotSupported");
+            TLVbuildDictionary(lldpMedCap, CAP_LOC_ID, "locationId", "Supported", "NotSupported");
+            TLVbuildDictionary(lldpMedCap, CAP_PWR_PSE, "pwrPSE", "Supported", "NotSupported");
+            TLVbuildDictionary(lldpMedCap, CAP_PWR_PD, "pwrPD", "Supported", "NotSupported");
+            TLVbuildDictionary(lldpMedCap, CAP_INVENTORY, "inventory", "Supported", "NotSupported");
 
             TLVbuildDictionary(medFlags, 128, "PolicyFlag", "PolicyUnknown", "PolicyDefined");
             TLVbuildDictionary(medFlags, 64, "TagFlag", "TaggedVlan", "UntaggedVlan");
@@ -170,10 +170,10 @@ namespace MultiCastDiags
 
             switch (tlv.type)
             {
-                case 0:  //TLV_Termination:
+                case (byte)TLV_TYPE.TLV_Termination:
                     Output.Append("LLDP End");
                     break;
-                case 1: // TLV_CHASSIS:
+                case (byte)TLV_TYPE.TLV_Chassis:
                     if (printDetails)
                     {
                         Output.Append("Chassis: ");
@@ -181,37 +181,37 @@ namespace MultiCastDiags
                         Output.Append(chString.ToString());
                     }
                     break;
-                case 2: // TLV_PORT:
+                case (byte)TLV_TYPE.TLV_Port:
                     Output.Append("Port: ");
                     string portString = TLVwritePort(tlv);
                     Output.Append(portString.ToString());
                     break;
-                case 3: // TLV_TTL:
+                case (byte)TLV_TYPE.TLV_Ttl:
                     if (printDetails)
                     {
                         Output.Append("TTL: ");
                         Output.Append((tlv.tlvStore[0] << 8) | tlv.tlvStore[1]);
                     }
                     break;
-                case 4: // TLV_PORTDESC:
+                case (byte)TLV_TYPE.TLV_PortDesc:
                     Output.Append("Port Desc: ");
                     char[] val = new char[tlv.len];
                     Array.Copy(tlv.tlvStore, val, tlv.len);
                     Output.Append(val);
                     break;
-                case 5: // TLV_SYSNAME:
+                case (byte)TLV_TYPE.TLV_SysName:
                     Output.Append("System Name: ");
                     char[] sysNameVal = new char[tlv.len];
                     Array.Copy(tlv.tlvStore, sysNameVal, tlv.len);
                     Output.Append(sysNameVal);
                     break;
-                case 6:  //TLV_SYSDESC:
+                case (byte)TLV_TYPE.TLV_SysDesc:
                     Output.Append("System Desc: ");
                     char[] sysDescVal = new char[tlv.len];
                     Array.Copy(tlv.tlvStore, sysDescVal, tlv.len);
                     Output.Append(sysDescVal);
                     break;
-                case 7:  //TLV_SYSCAP:
+                case (byte)TLV_TYPE.TLV_SysCap:
                     if (printDetails)
                     {
                         Output.Append("System Capabilities: ").AppendLine();
@@ -225,12 +225,12 @@ namespace MultiCastDiags
                         Output.Append(decodeBitField(val1, sysCap));
                     }
                     break;
-                case 8: // TLV_MGMTADDR:
+                case (byte)TLV_TYPE.TLV_MgmtAddr:
                     Output.Append("Mgmt Addr: ");
                     string val2 = TLVwriteMgmtAddr(tlv);
                     Output.Append(val2.ToString());
                     break;
-                case 127: // TLV_EXTENSION: //, other extended types -> undecoded.
+                case (byte)TLV_TYPE.TLV_Extension: // other extended types -> undecoded.
                     if (printDetails)
                     {
                         Output.Append("Extension TLV: ");

@@ -177,14 +177,12 @@ namespace MultiCastDiags
                     if (printDetails)
                     {
                         Output.Append("Chassis: ");
-                        string chString = TLVwriteChassis(tlv);
-                        Output.Append(chString.ToString());
+                        Output.Append(TLVwriteChassis(tlv));
                     }
                     break;
                 case (byte)TLV_TYPE.TLV_Port:
                     Output.Append("Port: ");
-                    string portString = TLVwritePort(tlv);
-                    Output.Append(portString.ToString());
+                    Output.Append(TLVwritePort(tlv));
                     break;
                 case (byte)TLV_TYPE.TLV_Ttl:
                     if (printDetails)
@@ -227,16 +225,14 @@ namespace MultiCastDiags
                     break;
                 case (byte)TLV_TYPE.TLV_MgmtAddr:
                     Output.Append("Mgmt Addr: ");
-                    string val2 = TLVwriteMgmtAddr(tlv);
-                    Output.Append(val2.ToString());
+                    Output.Append(TLVwriteMgmtAddr(tlv));
                     break;
                 case (byte)TLV_TYPE.TLV_Extension: // other extended types -> undecoded.
                     if (printDetails)
                     {
                         Output.Append("Extension TLV: ");
                     }
-                    string valString = TLVwriteExtended(tlv);
-                    Output.Append(valString.ToString());
+                    Output.Append(TLVwriteExtended(tlv));
                     break;
                 default:
                     Output.Append("Unknown TLV: ");
@@ -397,7 +393,7 @@ namespace MultiCastDiags
             }
 
             string decodeStr;
-            if (!networkAddressType.TryGetValue((byte)tlv.tlvStore[1], out decodeStr))
+            if (!networkAddressType.TryGetValue(tlv.tlvStore[1], out decodeStr))
             {
                 decodeStr = "Undecoded Network Address";
             }
@@ -498,12 +494,10 @@ namespace MultiCastDiags
             return Output.ToString();
         }
 
-        public string TLVwriteExtended(MultiCastDiags.TLV.TLV_GENERIC tlv)
+        public string TLVwriteExtended(TLV_GENERIC tlv)
         {
             StringBuilder Output = new StringBuilder();
-            Int32 OUILabel = 0;
-
-            OUILabel = (tlv.tlvStore[0] << 16);
+            Int32 OUILabel = (tlv.tlvStore[0] << 16);
             OUILabel |= (tlv.tlvStore[1] << 8);
             OUILabel |= (tlv.tlvStore[2]);
 
@@ -516,8 +510,7 @@ namespace MultiCastDiags
                     }
                     byte[] val3 = new byte[tlv.len - 3];
                     Array.Copy(tlv.tlvStore, 3, val3, 0, tlv.len - 3);
-                    string value3 = parse802_3(val3);
-                    Output.Append(value3);
+                    Output.Append(parse802_3(val3));
                     break;
                 case 0x12BB:  // TIA
                     if (printDetails)
@@ -526,8 +519,7 @@ namespace MultiCastDiags
                     }
                     byte[] val = new byte[tlv.len - 3];
                     Array.Copy(tlv.tlvStore, 3, val, 0, tlv.len - 3);
-                    string value = parse_tia(val);
-                    Output.Append(value);
+                    Output.Append(parse_tia(val));
                     break;
                 case 0x80C2:    // 802.1
                     if (printDetails)
@@ -536,8 +528,7 @@ namespace MultiCastDiags
                     }
                     byte[] val2 = new byte[tlv.len - 3];
                     Array.Copy(tlv.tlvStore, 3, val2, 0, tlv.len - 3);
-                    string value2 = parse802_1(val2);
-                    Output.Append(value2);
+                    Output.Append(parse802_1(val2));
                     break;
                 default:
                     if (printDetails)
@@ -593,7 +584,7 @@ namespace MultiCastDiags
                     if (data.Length > 3 && data[3] > 0)
                     {
                         str.Append(" VLAN name: ");
-                        int nameLen = Math.Min((int)data[3], data.Length - 4);
+                        int nameLen = Math.Min(data[3], data.Length - 4);
                         for (int j = 0; j < nameLen; j++)
                             str.Append((char)data[j + 4]);
                     }
@@ -602,7 +593,7 @@ namespace MultiCastDiags
                     if ((printDetails) && (data.Length > 1) && (data[1] > 0))
                     { // 0 if no protocol ID
                         str.Append(" Protocol: ");
-                        int protoLen = Math.Min((int)data[1], data.Length - 2);
+                        int protoLen = Math.Min(data[1], data.Length - 2);
                         for (int j = 0; j < protoLen; j++)
                         {
                             str.Append((char)(data[j + 2]));
@@ -767,10 +758,9 @@ namespace MultiCastDiags
                     str.AppendLine(" Capabilities: ");
                     UInt16 val1 = (ushort)((data[1] << 8) | data[2]);
 
-                    string decoded1 = decodeBitField(val1, lldpMedCap);
-                    str.Append(decoded1);
+                    str.Append(decodeBitField(val1, lldpMedCap));
                     string medDeviceType = "";
-                    medDevice.TryGetValue((ushort)data[3], out medDeviceType);
+                    medDevice.TryGetValue(data[3], out medDeviceType);
                     str.AppendLine();
                     str.Append(" Device type: ").AppendLine(medDeviceType);
 
@@ -781,7 +771,7 @@ namespace MultiCastDiags
                     str.AppendLine(" Network Policy: ");
 
                     var applicationType = "";
-                    appType.TryGetValue((ushort)data[1], out applicationType);
+                    appType.TryGetValue(data[1], out applicationType);
                     str.Append(" Application: ").AppendLine(applicationType);
                     System.Console.WriteLine(str.ToString());
 
@@ -916,7 +906,7 @@ namespace MultiCastDiags
                     }
 
                     UInt16 pwr = (ushort)((data[2] << 8) | data[3]);
-                    str.AppendFormat(" Power {0:F1} Watts", ((float)pwr / 10d));
+                    str.AppendFormat(" Power {0:F1} Watts", pwr / 10d);
                     str.AppendLine(" Advertised");
                     break;
                 case 5:  // hardware revision

@@ -46,12 +46,12 @@ namespace MultiCastDiags
 
         private void TLVbuildDictionary(Dictionary<ushort, BIT_FIELD> dict, ushort capability, string element, string Selected, string Deselected)
         {
-            BIT_FIELD recpnt = new BIT_FIELD();
-            recpnt.elem = element;
-            recpnt.valueSel = Selected;
-            recpnt.valueDesel = Deselected;
+            BIT_FIELD bitField = new BIT_FIELD();
+            bitField.elem = element;
+            bitField.valueSel = Selected;
+            bitField.valueDesel = Deselected;
 
-            dict.Add(capability, recpnt);
+            dict.Add(capability, bitField);
         }
 
         public TLV()
